@@ -1,0 +1,119 @@
+using UnityEngine;
+
+/// <summary>
+/// Hose tower: sprays the first ant that can still take damage, then hits any further ants that lie
+/// close to the line from the tower through that ant.
+/// </summary>
+public class TowerHose : Tower
+{
+    public static string identifier = "TowerHose";
+    
+    private Upgrade speed;
+    private Upgrade range;
+    private Upgrade power;
+
+    public override float FireRate => 2 - speed.current * 0.3f;
+    /// <summary>
+    /// Range is also used for the line-hit width and for particle lifetime, so changing it changes
+    /// both.
+    /// </summary>
+    public float Range => 1.2f + range.current * 0.22f;
+    [SerializeField] ParticleSystem emitter;
+    private bool fireBoysOn;
+    private float fireOn = 1;
+
+    public override void OnStart() {
+        speed = new Tower.Upgrade("Speed", 4, 0, 65, 200, 340, 600);
+        range = new Tower.Upgrade("Range", 4, 0, 80, 275, 500, 800);
+        power = new Tower.Upgrade("Power", 4, 0, 50, 130, 280, 500);
+    }
+
+    public override void setAccentColor(Color color) {
+        MeshRenderer mr = GetComponentInChildren<MeshRenderer>();
+        mr.materials[0].color = color;
+    }
+
+    public override string getIdentifier() {
+        return identifier;
+    }
+
+    public override void Fire() {
+        float a = 0;
+        float b = 0;
+        float c = 0;
+        bool firstAnt = false;
+
+        foreach (Ant ant in getTargetedAntList().ToArray()) {
+            if (ant.MarkedLives < ant.Lives && Vector3.Distance(ant.transform.position, transform.position) < Range) {
+                if (!firstAnt) {
+                    float x = transform.eulerAngles.x;
+                    float z = transform.eulerAngles.z;
+                    transform.LookAt(ant.transform);
+                    transform.transform.eulerAngles = new Vector3(x, transform.eulerAngles.y, z);
+
+                    // Slope of the line through the tower and the first ant in the x-z plane; it
+                    // becomes infinite when the two share the same x.
+                    a = (transform.position.z - ant.transform.position.z) / (transform.position.x - ant.transform.position.x); // Slope.
+                    // The negative reciprocal gives the slope of lines crossing the spray line at
+                    // a right angle.
+                    b = Mathf.Pow(a, -1) * -1; // Perpendicular slope
+                    // Intercept of the spray line, from z = a*x + c solved at the tower position.
+                    c = transform.position.x * a * -1 + transform.position.z; // Other part of the line belong to a
+
+                    // At power level 0 this hit deals Ceil(0) = 0 damage.
+                    ant.hit(new Ant.Mark(this, (int)Mathf.Ceil(power.current * 0.8f)));
+                    firstAnt = true;
+                    fireOn = 0;
+
+                } else {
+                    // Intercept of the perpendicular line through this ant; where it meets the
+                    // spray line is the nearest point on that line.
+                    float d = ant.transform.position.x * b * -1 + ant.transform.position.z;
+                    float x = (d - c) / (a - b); // x value
+                    float y = a * x + c; // y value
+
+                    // Only ants within 15% of Range of the spray line are hit; ants on the far
+                    // side of the tower qualify as well, because the test uses the whole line.
+                    if (Vector2.Distance(new Vector2(x, y), new Vector2(ant.transform.position.x, ant.transform.position.z)) < Range * 0.15f) {
+                        ant.hit(new Ant.Mark(this, (int)Mathf.Ceil(power.current * 0.8f)));
+                    }
+                }
+            }
+        }
+    }
+
+    public void setFire(bool turnedOn) {
+        
+        if (turnedOn != fireBoysOn) {
+            fireBoysOn = turnedOn;
+        }
+        ParticleSystem.EmissionModule emission = emitter.emission;
+        emission.rateOverTime = new ParticleSystem.MinMaxCurve(turnedOn ? 150 : 0);
+        ParticleSystem.MainModule main = emitter.main;
+        // Longer particle lifetime for longer range keeps the visible spray roughly matching the
+        // reach.
+        main.startLifetime = new ParticleSystem.MinMaxCurve(Range * 0.8f);
+    }
+
+    public override void OnFrameUpdate()
+    {
+        fireOn += Time.deltaTime;
+        if (fireOn > 1) {
+            setFire(false);
+        } else {
+            setFire(true);
+        }
+    }
+
+    public override Upgrade getUpgrade1() {
+        return speed;
+    }
+
+    public override Upgrade getUpgrade2() {
+        return range;
+    }
+
+    public override Upgrade getUpgrade3() {
+        return power;
+    }
+}

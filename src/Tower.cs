@@ -25,7 +25,7 @@ public abstract class Tower : MonoBehaviour
 
         public decimal[] costs;
 
-        public Upgrade(string name, int max, int current, decimal[] costs)
+        public Upgrade(string name, int max, int current, params decimal[] costs)
         {
             this.name = name; this.max = max; this.current = current; this.costs = costs;
         }

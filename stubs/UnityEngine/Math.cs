@@ -114,7 +114,7 @@ namespace UnityEngine
         static float Degrees(double radians)
         {
             double d = radians * 180 / Math.PI % 360;
-            float f = (float)(d < 0 ? d + 360 : d);
+            float f = (float)(d < 0 ? d + 360 : d + 0);
             return f >= 360 ? 0 : f;
         }
     }

@@ -18,7 +18,7 @@ public static class Host
     public static void Main(string[] args)
     {
         Scenes.Register();
-        SceneManager.LoadScene(args.Length > 0 ? args[0] : "MainMenu");
+        Load(args.Length > 0 ? args[0] : "MainMenu");
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             Console.Write(Run(line));
@@ -51,7 +51,7 @@ public static class Host
                     return "";
                 case "show": return Show();
                 case "inspect": return Inspect(w[1]);
-                case "scene": SceneManager.LoadScene(w[1]); return "";
+                case "scene": Load(w[1]); return "";
                 default: return "unknown command: " + w[0] + "\n";
             }
         }
@@ -59,6 +59,13 @@ public static class Host
         {
             return "error: " + (e.InnerException ?? e).Message + "\n";
         }
+    }
+
+    /// <summary>A new scene, shown for one frame, as the player first sees it.</summary>
+    static void Load(string scene)
+    {
+        SceneManager.LoadScene(scene);
+        Wait(1f / FramesPerSecond);
     }
 
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

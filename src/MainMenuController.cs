@@ -258,8 +258,7 @@ public class MainMenuController : MonoBehaviour {
             this.towerData = towerData;
         }
         public void save() {
-            // Field order here must match the indices in load. Splitting drops empty entries, so
-            // an empty towerData leaves dat[6] missing on load.
+            // Field order here must match the indices in load.
             PlayerPrefs.SetString("ContGameData", map + SPLIT + money + SPLIT + pineAppBuy + SPLIT + wave + SPLIT + hasPineAppManCount + SPLIT + towerSpaces + SPLIT + towerData);
             PlayerPrefs.SetString("ContGame", true.ToString());
             PlayerPrefs.Save();
@@ -268,7 +267,7 @@ public class MainMenuController : MonoBehaviour {
             string data = PlayerPrefs.GetString("ContGameData", "NULL");
             if (data == "NULL")
                 throw new NotSupportedException();
-            string[] dat = data.Split(new string[] { SPLIT }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] dat = data.Split(new string[] { SPLIT }, System.StringSplitOptions.None);
             return new InstanceData(dat[0], decimal.Parse(dat[1]), int.Parse(dat[2]), int.Parse(dat[3]), int.Parse(dat[4]), int.Parse(dat[5]), dat[6]);
         }
         public static void nullifyData() {

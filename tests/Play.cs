@@ -1,7 +1,6 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine's world is static, as Unity's is, so the tests run one at a time.
@@ -21,14 +20,14 @@ static class Play
         PineappleWarrior.pineWarriorAlive = null;
         DemonAnt.isAlive = DemonAnt.meshExisting = false;
         Time.timeScale = 1;
-        SceneManager.LoadScene(scene);
+        Do("scene " + scene);
     }
 
     /// <summary>A map, past its first-run tutorial and its fade-in.</summary>
     public static Map OnMap(string scene = "Grassland")
     {
         Fresh(scene, ("FirstTime", "false"));
-        Do("wait 1.1");
+        Do("wait 1");
         return Find<Map>();
     }
 

@@ -42,5 +42,12 @@ static class Play
 
     public static string Text(string label) { return Find<TextMeshProUGUI>(label).text; }
 
+    /// <summary>The titles of the cards laid out in the buy view's list.</summary>
+    public static string[] Listed()
+    {
+        Transform list = Find<Transform>("TowerList");
+        return Engine.Objects.Where(o => o.transform.parent == list).Select(o => o.GetComponentInChildren<TextMeshProUGUI>().text).ToArray();
+    }
+
     public static bool Open(string name) { return Engine.Objects.Any(o => o.name == name && o.activeInHierarchy); }
 }

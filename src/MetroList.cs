@@ -415,7 +415,7 @@ public class MetroList
 
                         bool incXLast = true;
 
-                        while (width * height < MaxArea)
+                        while (width * height <= MaxArea)
                         {
                             bool foundWall = false;
 
@@ -599,8 +599,7 @@ public class MetroList
 
 
                         }
-                        // Reached when MaxArea is met or both walls are hit. Returns x, y, width
-                        // and height.
+                        // Reached when the walls stop the growth. Returns x, y, width and height.
                         return new int[] { xi, yi, width, height };
                     }
                 }

@@ -202,9 +202,10 @@ public class Map : MonoBehaviour
         // Reading the property forces the tower points, and their click listeners, to exist before
         // any saved towers are parsed in loadData.
         if (TowerPoints == null) { };//generate the towerPoints
-        // Tower.all is static and survives scene loads, so it must be emptied before loaded towers
-        // register again.
+        // Tower.all and the warrior's and boss's flags are static and survive scene loads, so they
+        // are reset before loaded towers register again.
         Tower.all.Clear();
+        PineappleWarrior.PWAlive = DemonAnt.isAlive = DemonAnt.meshExisting = false;
         if (MainMenuController.continuingGame)
         {
             loadData(MainMenuController.instanceData);

@@ -36,7 +36,7 @@ public class CombatTests
         TowerFire juicer = Fight<TowerFire>("Juicer");
         Map map = Play.Find<Map>();
         ParticleSystem flame = Play.Find<ParticleSystem>("Flame1");
-        while (juicer.damageDoneToAnts == 0) Play.Do("wait 0.0166667");
+        Play.Until(() => juicer.damageDoneToAnts > 0);
         Assert.Equal(40f, flame.emission.rateOverTime.constantMax);
         Assert.True(juicer.damageDoneToAnts > 1);
         Assert.Equal(juicer.damageDoneToAnts, Kills(map));
@@ -48,7 +48,7 @@ public class CombatTests
     public void PinehoseHitsTheFirstAntAndTheAntsNearItsLine()
     {
         TowerHose hose = Fight<TowerHose>("Pinehose", "click Map upgrade3Click");
-        while (hose.damageDoneToAnts == 0) Play.Do("wait 0.0166667");
+        Play.Until(() => hose.damageDoneToAnts > 0);
         Assert.Equal(150f, Play.Find<ParticleSystem>("Spray").emission.rateOverTime.constantMax);
         Play.Do("wait 40");
         Assert.True(hose.damageDoneToAnts > 1);
@@ -62,7 +62,7 @@ public class CombatTests
         MortarShot shell = Play.All<MortarShot>().Single();
         Assert.True(shell.transform.position.y > 0.5f);
         Assert.Same(shell.target, Play.Find<Map>().Ants[0]);
-        while (shell != null) Play.Do("wait 0.0166667");
+        Play.Until(() => shell == null);
         Assert.Single(Play.All<SplashExplosion>());
         Assert.Equal(1, mortar.damageDoneToAnts);
     }
@@ -76,7 +76,7 @@ public class CombatTests
         Assert.Equal(Play.Find<Transform>("Point12").position, ball.rollEnd);
         Play.Do("wait 20");
         Assert.True(bowler.damageDoneToAnts > 0);
-        while (Play.All<BowlingBall>().Length > 0) Play.Do("wait 0.0166667");
+        Play.Until(() => Play.All<BowlingBall>().Length == 0);
         Assert.NotEmpty(Play.All<SplashExplosion>());
     }
 
@@ -138,7 +138,7 @@ public class CombatTests
         Map map = Play.OnMap();
         map.Money = 2000;
         Play.Do("tap Point8\nclick Pinigun InvokeOnClick\nclick Map startNextWave");
-        while (!PineappleWarrior.PWAlive) Play.Do("wait 0.0166667");
+        Play.Until(() => PineappleWarrior.PWAlive);
         PineappleWarrior warrior = Play.Find<PineappleWarrior>();
         Assert.InRange(warrior.transform.position.x, 8f, 9f);
         Assert.True(Play.Open("PineMan"));
@@ -148,7 +148,7 @@ public class CombatTests
         Assert.Empty(map.Ants);
 
         Play.Do("click Map startNextWave");
-        while (!map.GameOver) Play.Do("wait 0.0166667");
+        Play.Until(() => map.GameOver);
         Assert.True(Play.Open("GameOverView"));
         Assert.Equal("NULL", PlayerPrefs.GetString("ContGameData"));
         Play.Do("wait 1");
@@ -184,9 +184,9 @@ public class CombatTests
         Play.Do("wait 22");
         Assert.Empty(Tower.all);
         Assert.Null(Play.Find<TowerGun>());
-        while (Play.Find<PineappleWarrior>() == null) Play.Do("wait 0.0166667");
+        Play.Until(() => Play.Find<PineappleWarrior>() != null);
         PineappleWarrior warrior = Play.Find<PineappleWarrior>();
-        while (warrior.transform.parent == null) Play.Do("wait 0.0166667");
+        Play.Until(() => warrior.transform.parent != null);
         Play.Do("wait 2");
         Assert.True(warrior == null);
 
@@ -197,7 +197,7 @@ public class CombatTests
         Vector3 deathPlace = demon.transform.position;
         Play.Do("wait 1");
         Assert.True(demon.transform.position.x < deathPlace.x);
-        while (demon.GetComponent<Animation>().clip != "Fall_To_Knees") Play.Do("wait 0.0166667");
+        Play.Until(() => demon.GetComponent<Animation>().clip == "Fall_To_Knees");
         Play.Do("wait 3.1");
         Assert.True(demon == null);
         Assert.True(map.money >= money + 5000);
@@ -214,7 +214,7 @@ public class CombatTests
             DemonAnt demon = Play.Find<DemonAnt>();
             Assert.Equal(colour, demon.GetComponentInChildren<SkinnedMeshRenderer>().materials[1].color);
             Transform hand = Play.Find<Transform>("HandL"), tower = Play.Find<TowerGun>().transform;
-            while (Vector3.Distance(hand.position, tower.position) >= 1.5f) Play.Do("wait 0.0166667");
+            Play.Until(() => Vector3.Distance(hand.position, tower.position) < 1.5f);
             Play.Do("wait 0.0166667");
             Assert.Equal(longReach, demon.GetComponent<Animation>().clip == "StrikeR");
         }
@@ -229,17 +229,17 @@ public class CombatTests
         DemonAnt demon = Play.Find<DemonAnt>();
         TowerGun gun = Play.Find<TowerGun>();
         int hits = 0;
-        while (gun != null)
+        Play.Until(() =>
         {
-            hits = gun.laserHits;
-            Play.Do("wait 0.0166667");
-        }
+            if (gun != null) hits = gun.laserHits;
+            return gun == null;
+        });
         Assert.Equal(10, hits);
         Assert.Empty(Tower.all);
 
         decimal money = map.money;
         demon.hit(new Ant.Mark(demon.Lives));
-        while (!Play.Open("Credits")) Play.Do("wait 0.0166667");
+        Play.Until(() => Play.Open("Credits"));
         Assert.False(demon == null);
         Play.Do("wait 10.1");
         Assert.False(Play.Open("Credits"));

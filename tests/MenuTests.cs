@@ -97,7 +97,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void MainMenuAndRestartLoadAfterTheFadeAlsoWhilePaused()
+    public void MainMenuAndRestartLoadAfterTheFadeAlsoWhilePausedAndStartClean()
     {
         Map map = Play.OnMap();
         Play.Do("tap Point1\nclick Pinigun InvokeOnClick\nwait 0.1\nclick Map pause\nclick Map restart\nwait 0.5");
@@ -108,6 +108,8 @@ public class MenuTests
         Assert.Empty(Tower.all);
         Assert.Equal("$650", Play.Text("Money"));
         Assert.Equal(1f, Time.timeScale);
+        Play.Do("click Map startNextWave\nwait 32\nclick Map restart\nwait 1.1\nclick Map startNextWave\nwait 45");
+        Assert.True(Play.Open("NextWave"));
         Play.Do("click Map pause\nclick Map goToMainmenu\nwait 1.1");
         Assert.Equal("MainMenu", SceneManager.ActiveScene);
     }

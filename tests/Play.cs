@@ -16,9 +16,6 @@ static class Play
         foreach ((string key, string value) in prefs) PlayerPrefs.SetString(key, value);
         Map.winterUnlocked = Map.desertUnlocked = Map.spaceUnlocked = false;
         MainMenuController.continuingGame = false;
-        PineappleWarrior.PWAlive = false;
-        PineappleWarrior.pineWarriorAlive = null;
-        DemonAnt.isAlive = DemonAnt.meshExisting = false;
         Time.timeScale = 1;
         Do("scene " + scene);
     }
@@ -32,6 +29,13 @@ static class Play
     }
 
     public static string Do(string commands) { return string.Concat(commands.Split('\n').Select(Host.Run)); }
+
+    /// <summary>Runs frames until the condition holds, for at most a minute of game time.</summary>
+    public static void Until(System.Func<bool> condition)
+    {
+        for (int frame = 0; frame < 3600 && !condition(); frame++) Host.Run("wait 0.0166667");
+        Assert.True(condition());
+    }
 
     public static T Find<T>(string name = null)
     {

@@ -54,7 +54,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true;
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
 
         internal GameObject(string name, bool rect)
         {

@@ -19,7 +19,7 @@ namespace UnityEngine
         internal Collision(Collider collider) { this.collider = collider; }
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Acceleration }
 
     public sealed class Rigidbody : Component
     {
@@ -206,7 +206,7 @@ namespace UnityEngine
 
     public sealed class Camera : Component { }
 
-    public enum KeyCode { None = 0, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
+    public enum KeyCode { UpArrow = 273, DownArrow = 274 }
 
     public struct Touch
     {

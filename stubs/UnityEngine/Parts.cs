@@ -49,8 +49,9 @@ namespace UnityEngine
         /// <summary>Spins bodies, and sends OnCollisionEnter once when a body's collider comes to touch another.</summary>
         internal static void Step(GameObject[] frame)
         {
-            Collider[] colliders = Engine.Components<Collider>(frame).ToArray();
-            foreach (Rigidbody body in Engine.Components<Rigidbody>(frame).ToArray())
+            Rigidbody[] bodies = Engine.Components<Rigidbody>(frame).ToArray();
+            Collider[] colliders = bodies.Length == 0 ? new Collider[0] : Engine.Components<Collider>(frame).ToArray();
+            foreach (Rigidbody body in bodies)
             {
                 float spin = body.angularVelocity.magnitude * Time.deltaTime;
                 if (!body.freezeRotation && spin > 0)

@@ -36,7 +36,7 @@ public class AntOne : Ant
             }
         }
     }
-    public override int StartingLives => (int)Mathf.Min(1, map.AntLifeMult);
+    public override int StartingLives => (int)Mathf.Max(1, map.AntLifeMult);
 
     public override int StrengthLevel => 1;
 }

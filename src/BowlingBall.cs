@@ -81,7 +81,7 @@ public class BowlingBall : MonoBehaviour
 	{
 		Destroy(mesh);
         // Splash power is half the hit power rounded up, e.g. 5 gives 3.
-        SplashExplosion.Create(transform.position, map, (int) Mathf.Ceil(power * 0.5f), splashRange);
+        SplashExplosion.Create(transform.position, map, splashRange).SetTower(bowler, (int) Mathf.Ceil(power * 0.5f));
 		Destroy(gameObject);
 	}
 	private void OnCollisionEnter(Collision collision)

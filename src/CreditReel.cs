@@ -31,7 +31,7 @@ public class CreditReel : MonoBehaviour
     public IEnumerator creditReel()
     {
         mover.anchoredPosition = new Vector2(mover.anchoredPosition.x, startLoc);
-        while (mover.position.y < endLoc)
+        while (mover.anchoredPosition.y < endLoc)
         {
             mover.anchoredPosition = new Vector2(mover.anchoredPosition.x, mover.anchoredPosition.y + speed * Time.deltaTime);
             if ((mover.anchoredPosition.y - startLoc) / (endLoc - startLoc) < 0.08f)

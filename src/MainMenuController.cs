@@ -100,14 +100,13 @@ public class MainMenuController : MonoBehaviour {
                  }
     }
     /// <summary>
-    /// Random.Range with int arguments excludes the upper bound, so k is never equal to n; an
-    /// element always moves to a different position.
+    /// Fisher-Yates shuffle: k runs from 0 to n inclusive, so an element may also stay where it is.
     /// </summary>
     public static void Shuffle(IList<Image> list) {
         int n = list.Count;
         while (n > 1) {
             n--;
-            int k = Random.Range(0, n);
+            int k = Random.Range(0, n + 1);
             Image value = list[k];
             list[k] = list[n];
             list[n] = value;

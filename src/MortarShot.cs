@@ -36,7 +36,7 @@ public class MortarShot : MonoBehaviour
     {
         // Damage mark credited to the mortar tower; the same mark is reused when the target
         // changes.
-        mark = new Ant.Mark(shotFrom, 1);
+        mark = new Ant.Mark(shotFrom, power);
         
         findNewTarget();
         startingPos = transform.position;
@@ -109,7 +109,7 @@ public class MortarShot : MonoBehaviour
 
 
         // Impact happens when the shell drops to or below the target's height. The direct hit uses
-        // power 1 from the mark, and the splash gets half the power rounded up, for example 3
+        // the power from the mark, and the splash gets half the power rounded up, for example 3
         // becomes 2.
         if(target.transform.position.y >= transform.position.y)
         {
@@ -117,9 +117,7 @@ public class MortarShot : MonoBehaviour
             Destroy(mesh);
             transform.position = target.transform.position;
 
-            // Called as (pos, map, range, duration), so Ceil(power * .5) is the splash radius and
-            // splashRange is how long the explosion lasts.
-            SplashExplosion.Create(transform.position, map, Mathf.Ceil(power * .5f), splashRange);
+            SplashExplosion.Create(transform.position, map, splashRange).SetTower(shotFrom, (int)Mathf.Ceil(power * .5f));
 
             Destroy(gameObject);
         }

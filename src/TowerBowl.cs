@@ -136,6 +136,7 @@ public class TowerBowl : Tower
         ball.rollEnd = endOfRunway;
         ball.transform.position = spawn.position;
         ball.power = 1 + power.current;
+        ball.splashRange = 0.15f + 0.12f * splash.current;
         ball.map = map;
         ball.rotateY = transform.eulerAngles.y;
 

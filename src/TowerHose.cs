@@ -60,8 +60,7 @@ public class TowerHose : Tower
                     // Intercept of the spray line, from z = a*x + c solved at the tower position.
                     c = transform.position.x * a * -1 + transform.position.z; // Other part of the line belong to a
 
-                    // At power level 0 this hit deals Ceil(0) = 0 damage.
-                    ant.hit(new Ant.Mark(this, (int)Mathf.Ceil(power.current * 0.8f)));
+                    ant.hit(new Ant.Mark(this, 1 + (int)Mathf.Ceil(power.current * 0.8f)));
                     firstAnt = true;
                     fireOn = 0;
 
@@ -75,7 +74,7 @@ public class TowerHose : Tower
                     // Only ants within 15% of Range of the spray line are hit; ants on the far
                     // side of the tower qualify as well, because the test uses the whole line.
                     if (Vector2.Distance(new Vector2(x, y), new Vector2(ant.transform.position.x, ant.transform.position.z)) < Range * 0.15f) {
-                        ant.hit(new Ant.Mark(this, (int)Mathf.Ceil(power.current * 0.8f)));
+                        ant.hit(new Ant.Mark(this, 1 + (int)Mathf.Ceil(power.current * 0.8f)));
                     }
                 }
             }

@@ -6,11 +6,12 @@ using Xunit;
 /// <summary>Towers firing, ants, the pineapple warrior, the demon ant and the credit reel.</summary>
 public class CombatTests
 {
-    /// <summary>A tower bought on Point4 (beside the path), its upgrade buttons pressed, then wave 1 started.</summary>
-    static T Fight<T>(string card, string buttons = "") where T : Tower
+    /// <summary>A tower bought on Point4 (beside the path), its upgrade buttons pressed, then the wave started.</summary>
+    static T Fight<T>(string card, string buttons = "", int wave = 1) where T : Tower
     {
         Map map = Play.OnMap();
         map.Money = 5000;
+        map.waveNum = wave;
         Play.Do("tap Point4\nclick " + card + " InvokeOnClick\nwait 3\ntap Point4\n" + buttons + "\nclick Map closePopUpUI\nclick Map startNextWave");
         return Play.Find<T>();
     }
@@ -47,7 +48,7 @@ public class CombatTests
     [Fact]
     public void PinehoseHitsTheFirstAntAndTheAntsNearItsLine()
     {
-        TowerHose hose = Fight<TowerHose>("Pinehose", "click Map upgrade3Click");
+        TowerHose hose = Fight<TowerHose>("Pinehose");
         Play.Until(() => hose.damageDoneToAnts > 0);
         Assert.Equal(150f, Play.Find<ParticleSystem>("Spray").emission.rateOverTime.constantMax);
         Play.Do("wait 40");
@@ -55,29 +56,44 @@ public class CombatTests
     }
 
     [Fact]
-    public void MortarShellArcsOntoTheFirstAntAndSetsOffASplash()
+    public void MortarShellArcsOntoTheFirstAntAndSplashesTheAntsBesideIt()
     {
-        TowerMortar mortar = Fight<TowerMortar>("Mortar");
+        TowerMortar mortar = Fight<TowerMortar>("Mortar", string.Concat(Enumerable.Repeat("click Map upgrade3Click\n", 4)), 5);
+        Map map = Play.Find<Map>();
         Play.Do("wait 0.2");
         MortarShot shell = Play.All<MortarShot>().Single();
+        Ant target = map.Ants[0];
         Assert.True(shell.transform.position.y > 0.5f);
-        Assert.Same(shell.target, Play.Find<Map>().Ants[0]);
+        Assert.Same(shell.target, target);
         Play.Until(() => shell == null);
         Assert.Single(Play.All<SplashExplosion>());
-        Assert.Equal(1, mortar.damageDoneToAnts);
+        Play.Do("wait 0.0166667");
+        // Five lives each: the direct hit takes 2, the splash 1 from every ant within 0.63.
+        Assert.Equal(2, target.Lives);
+        Assert.Contains(map.Ants, a => a != target && a.Lives == 4);
+        Assert.Equal(map.Ants.Sum(a => 5 - a.Lives), mortar.damageDoneToAnts);
     }
 
     [Fact]
-    public void PinebowlerRollsItsBallDownTheRunwayThroughTheAnts()
+    public void PinebowlerRollsItsBallDownTheRunwayThroughTheAntsAndSplashes()
     {
-        TowerBowl bowler = Fight<TowerBowl>("Pinebowler", "click Map rotateClick");
+        TowerBowl bowler = Fight<TowerBowl>("Pinebowler", "click Map rotateClick\n" + string.Concat(Enumerable.Repeat("click Map upgrade3Click\n", 4)));
         Play.Do("wait 1.2");
         BowlingBall ball = Play.All<BowlingBall>().Single();
         Assert.Equal(Play.Find<Transform>("Point12").position, ball.rollEnd);
         Play.Do("wait 20");
         Assert.True(bowler.damageDoneToAnts > 0);
         Play.Until(() => Play.All<BowlingBall>().Length == 0);
-        Assert.NotEmpty(Play.All<SplashExplosion>());
+        // The splash reaches 0.63 at Splash level 4: an ant 0.5 away is hit and credited, one 0.7 away is not.
+        Vector3 splash = Play.All<SplashExplosion>().Single().transform.position;
+        Ant near = Play.Find<Map>().Ants[0], far = Play.Find<Map>().Ants[1];
+        near.transform.position = splash + new Vector3(0.5f, 0, 0);
+        far.transform.position = splash + new Vector3(0.7f, 0, 0);
+        int damage = bowler.damageDoneToAnts;
+        Play.Do("wait 0.0166667");
+        Assert.False(near.Alive);
+        Assert.True(far.Alive);
+        Assert.True(bowler.damageDoneToAnts > damage);
     }
 
     [Fact]
@@ -130,6 +146,13 @@ public class CombatTests
         Ant five = Play.Find<AntFive>();
         Assert.Equal(46, five.Lives);
         Assert.Equal(0.7f * 1.5f, five.Nav.speed, 4);
+        five.hit(new Ant.Mark(five.Lives));
+        Play.Do("wait 0.0166667");
+        Ant two = Play.Find<AntTwo>();
+        two.hit(new Ant.Mark(two.Lives));
+        Play.Do("wait 0.0166667");
+        // The life multiplier is 2 at wave 60, so the AntOne left behind has 2 lives.
+        Assert.Equal(2, Play.Find<AntOne>().Lives);
     }
 
     [Fact]

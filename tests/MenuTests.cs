@@ -28,6 +28,13 @@ public class MenuTests
         Play.Fresh("MainMenu");
         Assert.Equal(new[] { "Grassland1", "Grassland2" }, Shown(16).OrderBy(n => n));
         Assert.False(Play.Open("Continue"));
+        HashSet<string> first = new HashSet<string>();
+        for (int i = 0; i < 24; i++)
+        {
+            Play.Fresh("MainMenu");
+            first.UnionWith(backgrounds.Where(Play.Open));
+        }
+        Assert.Equal(2, first.Count);
 
         Play.Fresh("MainMenu", ("WinterlandU", "True"), ("ContGame", "True"), ("ContGameData", "Grassland{}650{}0{}3{}1{}0{}"));
         Assert.True(Play.Open("Continue"));

@@ -192,15 +192,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A UI transform: rect is sizeDelta in size, anchoredPosition is the x and y of position.</summary>
+    /// <summary>A UI transform: rect is sizeDelta in size, anchoredPosition is the x and y of localPosition (anchors at the parent's pivot).</summary>
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta;
         public Rect rect { get { return new Rect(0, 0, sizeDelta.x, sizeDelta.y); } }
         public Vector2 anchoredPosition
         {
-            get { return new Vector2(position.x, position.y); }
-            set { position = new Vector3(value.x, value.y, position.z); }
+            get { return new Vector2(localPosition.x, localPosition.y); }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
     }
 }

@@ -18,6 +18,9 @@ public class CombatTests
 
     static int Kills(Map map) { return 20 - map.Ants.Count; }
 
+    /// <summary>The third upgrade (Splash on the Mortar and the Pinebowler) bought to its top level.</summary>
+    static readonly string fullSplash = string.Concat(Enumerable.Repeat("click Map upgrade3Click\n", 4));
+
     [Fact]
     public void PinigunTurnsAndFiresPeltsThatHitTheFirstAntInRange()
     {
@@ -58,7 +61,7 @@ public class CombatTests
     [Fact]
     public void MortarShellArcsOntoTheFirstAntAndSplashesTheAntsBesideIt()
     {
-        TowerMortar mortar = Fight<TowerMortar>("Mortar", string.Concat(Enumerable.Repeat("click Map upgrade3Click\n", 4)), 5);
+        TowerMortar mortar = Fight<TowerMortar>("Mortar", fullSplash, 5);
         Map map = Play.Find<Map>();
         Play.Do("wait 0.2");
         MortarShot shell = Play.All<MortarShot>().Single();
@@ -77,7 +80,7 @@ public class CombatTests
     [Fact]
     public void PinebowlerRollsItsBallDownTheRunwayThroughTheAntsAndSplashes()
     {
-        TowerBowl bowler = Fight<TowerBowl>("Pinebowler", "click Map rotateClick\n" + string.Concat(Enumerable.Repeat("click Map upgrade3Click\n", 4)));
+        TowerBowl bowler = Fight<TowerBowl>("Pinebowler", "click Map rotateClick\n" + fullSplash);
         Play.Do("wait 1.2");
         BowlingBall ball = Play.All<BowlingBall>().Single();
         Assert.Equal(Play.Find<Transform>("Point12").position, ball.rollEnd);
@@ -86,7 +89,8 @@ public class CombatTests
         Play.Until(() => Play.All<BowlingBall>().Length == 0);
         // The splash reaches 0.63 at Splash level 4: an ant 0.5 away is hit and credited, one 0.7 away is not.
         Vector3 splash = Play.All<SplashExplosion>().Single().transform.position;
-        Ant near = Play.Find<Map>().Ants[0], far = Play.Find<Map>().Ants[1];
+        Map map = Play.Find<Map>();
+        Ant near = map.Ants[0], far = map.Ants[1];
         near.transform.position = splash + new Vector3(0.5f, 0, 0);
         far.transform.position = splash + new Vector3(0.7f, 0, 0);
         int damage = bowler.damageDoneToAnts;

@@ -295,6 +295,7 @@ public class Map : MonoBehaviour
                     {
                         //game over
                         gameOver = true;
+                        UIshadow.SetActive(true);
                         gameOverView.SetActive(true);
                         // The saved run is wiped on defeat, so the game cannot be continued from
                         // this point.
@@ -305,7 +306,7 @@ public class Map : MonoBehaviour
             }
         }
         //start the fight when no ants on screen
-        if (Ants.Count == 0 && waveFinished && !nextWaveBttn.activeSelf && !DemonAnt.meshExisting)
+        if (Ants.Count == 0 && waveFinished && !nextWaveBttn.activeSelf && !DemonAnt.meshExisting && !gameOver)
         {
             nextWaveBttn.SetActive(true);
             waveNum++;
@@ -315,6 +316,7 @@ public class Map : MonoBehaviour
             // saved right away, while play continues into the endless waves.
             if (waveNum == 51)
             {
+                UIshadow.SetActive(true);
                 gameWon.SetActive(true);
                 if (sceneName == "Grassland") { winterUnlocked = true; PlayerPrefs.SetString("WinterlandU", winterUnlocked.ToString()); PlayerPrefs.Save(); }
                 else if (sceneName == "Winterland") { desertUnlocked = true; PlayerPrefs.SetString("DesertlandU", desertUnlocked.ToString()); PlayerPrefs.Save(); }
@@ -778,9 +780,8 @@ public class Map : MonoBehaviour
     public static string ConvertAmount(decimal amount)
     {
         string sign = "$";
-        // Decimal.ToString follows the current culture, and a culture that uses a comma as its
-        // decimal separator would not match the "." search below.
-        string num = amount.ToString();
+        // The invariant culture keeps "." as the decimal separator that the search below looks for.
+        string num = amount.ToString(System.Globalization.CultureInfo.InvariantCulture);
         // The sign is removed before the digits are counted, so negative amounts get the same
         // suffix as positive ones and show as "-$".
         if (num.IndexOf("-") == 0)

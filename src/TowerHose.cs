@@ -51,29 +51,26 @@ public class TowerHose : Tower
                     transform.LookAt(ant.transform);
                     transform.transform.eulerAngles = new Vector3(x, transform.eulerAngles.y, z);
 
-                    // Slope of the line through the tower and the first ant in the x-z plane; it
-                    // becomes infinite when the two share the same x.
-                    a = (transform.position.z - ant.transform.position.z) / (transform.position.x - ant.transform.position.x); // Slope.
-                    // The negative reciprocal gives the slope of lines crossing the spray line at
-                    // a right angle.
-                    b = Mathf.Pow(a, -1) * -1; // Perpendicular slope
-                    // Intercept of the spray line, from z = a*x + c solved at the tower position.
-                    c = transform.position.x * a * -1 + transform.position.z; // Other part of the line belong to a
+                    // Direction of the spray from the tower through the first ant in the x-z
+                    // plane, and its squared length.
+                    a = ant.transform.position.x - transform.position.x;
+                    b = ant.transform.position.z - transform.position.z;
+                    c = a * a + b * b;
 
                     ant.hit(new Ant.Mark(this, 1 + (int)Mathf.Ceil(power.current * 0.8f)));
                     firstAnt = true;
                     fireOn = 0;
 
                 } else {
-                    // Intercept of the perpendicular line through this ant; where it meets the
-                    // spray line is the nearest point on that line.
-                    float d = ant.transform.position.x * b * -1 + ant.transform.position.z;
-                    float x = (d - c) / (a - b); // x value
-                    float y = a * x + c; // y value
+                    // How far along the spray the perpendicular through this ant meets it, in
+                    // units of the direction; that point is the nearest on the spray line.
+                    float d = ((ant.transform.position.x - transform.position.x) * a + (ant.transform.position.z - transform.position.z) * b) / c;
+                    float x = transform.position.x + a * d; // x value
+                    float y = transform.position.z + b * d; // y value
 
-                    // Only ants within 15% of Range of the spray line are hit; ants on the far
-                    // side of the tower qualify as well, because the test uses the whole line.
-                    if (Vector2.Distance(new Vector2(x, y), new Vector2(ant.transform.position.x, ant.transform.position.z)) < Range * 0.15f) {
+                    // Only ants within 15% of Range of the spray line are hit, and only in front
+                    // of the tower (d not negative).
+                    if (d >= 0 && Vector2.Distance(new Vector2(x, y), new Vector2(ant.transform.position.x, ant.transform.position.z)) < Range * 0.15f) {
                         ant.hit(new Ant.Mark(this, 1 + (int)Mathf.Ceil(power.current * 0.8f)));
                     }
                 }

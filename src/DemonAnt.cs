@@ -174,7 +174,7 @@ public class DemonAnt : Ant
                 else if (Vector3.Distance(Tower.all[i].transform.position, handL.position) < (map.sceneName == "Desertland" ? 1.5f : 0.8f))
                 {
                     animating = true;
-                    StartCoroutine(Strike("StrikeR", Tower.all[i]));
+                    StartCoroutine(Strike("StrikeL", Tower.all[i]));
                     break;
                 }
             }

@@ -182,7 +182,7 @@ public class MetroList
 
             // Coroutines cannot start on an inactive object, so hidden items are snapped straight
             // to place.
-            if (item.CoroutineHost.gameObject.activeSelf)
+            if (item.CoroutineHost.gameObject.activeInHierarchy)
             {
                 item.CoroutineHost.StartCoroutine(animateItem(item, endPos));
             }
@@ -316,7 +316,8 @@ public class MetroList
         }
 
         /// <summary>
-        /// One more than the index of the first free row in column 0, or 0 when column 0 is full.
+        /// The rows used in column 0, which is the index of its first free row, or 0 when column 0
+        /// is full.
         /// Gaps in other columns do not count.
         /// </summary>
         public int LastYUsed
@@ -327,7 +328,7 @@ public class MetroList
                 {
                     if (spaces[0][y] == false)
                     {
-                        return y + 1;
+                        return y;
                     }
                 }
                 return 0;

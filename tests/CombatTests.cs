@@ -56,6 +56,17 @@ public class CombatTests
         Assert.Equal(150f, Play.Find<ParticleSystem>("Spray").emission.rateOverTime.constantMax);
         Play.Do("wait 40");
         Assert.True(hose.damageDoneToAnts > 1);
+
+        // The first ant straight below the tower (the same x) still gives the line the further ants are hit along.
+        Map map = Play.OnMap();
+        map.Money = 5000;
+        Play.Do("tap Point4\nclick Pinehose InvokeOnClick\nwait 3\nclick Map startNextWave\nwait 2");
+        hose = Play.Find<TowerHose>();
+        Ant below = map.Ants[0], beyond = map.Ants[1];
+        below.transform.position = new Vector3(hose.transform.position.x, 0, 0);
+        beyond.transform.position = new Vector3(hose.transform.position.x, 0, -0.3f);
+        hose.Fire();
+        Assert.False(beyond.Alive);
     }
 
     [Fact]
@@ -182,6 +193,10 @@ public class CombatTests
         int damage = Play.Find<TowerGun>().damageDoneToAnts;
         Play.Do("wait 2");
         Assert.Equal(damage, Play.Find<TowerGun>().damageDoneToAnts);
+        // A warrior bought back after the loss clears the field, but the lost run stays wiped.
+        Play.Do("click Map PineappleManBuyBack\nwait 30");
+        Assert.Empty(map.Ants);
+        Assert.Equal("NULL", PlayerPrefs.GetString("ContGameData"));
 
         map = Play.OnMap();
         map.Money = 2000;
@@ -243,7 +258,7 @@ public class CombatTests
             Transform hand = Play.Find<Transform>("HandL"), tower = Play.Find<TowerGun>().transform;
             Play.Until(() => Vector3.Distance(hand.position, tower.position) < 1.5f);
             Play.Do("wait 0.0166667");
-            Assert.Equal(longReach, demon.GetComponent<Animation>().clip == "StrikeR");
+            Assert.Equal(longReach, demon.GetComponent<Animation>().clip == "StrikeL");
         }
     }
 

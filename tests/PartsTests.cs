@@ -124,7 +124,7 @@ public class PartsTests
         Near(new Vector2(0, -110), second.RectTransform.anchoredPosition);
         Assert.Equal(new Vector2(200, 100), more.RectTransform.sizeDelta);
         Assert.Equal(1f, first.transform.localScale.x);
-        Assert.Equal(310f, content.sizeDelta.y);
+        Assert.Equal(210f, content.sizeDelta.y);
 
         list.RefreshList(new List<MetroList.Item> { second, first });
         Assert.Null(more.transform.parent);
@@ -145,6 +145,10 @@ public class PartsTests
             Assert.Equal(size, more.RectTransform.sizeDelta);
             Assert.Equal(place, more.RectTransform.anchoredPosition);
         }
+        // An active item under a hidden list is placed at once too.
+        content.gameObject.SetActive(false);
+        new MetroList(content, 150f, 0f).RefreshList(new List<MetroList.Item> { more, first });
+        Assert.Equal(new Vector2(0, -150), first.RectTransform.anchoredPosition);
 
         int clicks = 0;
         MetroList.SetClickForItem(first, () => clicks++);

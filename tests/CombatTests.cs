@@ -58,10 +58,9 @@ public class CombatTests
         Assert.True(hose.damageDoneToAnts > 1);
 
         // The first ant straight below the tower (the same x) still gives the line the further ants are hit along.
-        Map map = Play.OnMap();
-        map.Money = 5000;
-        Play.Do("tap Point4\nclick Pinehose InvokeOnClick\nwait 3\nclick Map startNextWave\nwait 2");
-        hose = Play.Find<TowerHose>();
+        hose = Fight<TowerHose>("Pinehose");
+        Play.Do("wait 2");
+        Map map = Play.Find<Map>();
         Ant below = map.Ants[0], beyond = map.Ants[1];
         below.transform.position = new Vector3(hose.transform.position.x, 0, 0);
         beyond.transform.position = new Vector3(hose.transform.position.x, 0, -0.3f);

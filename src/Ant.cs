@@ -78,7 +78,7 @@ public abstract class Ant : MonoBehaviour
 	private void Start()
 	{
 		lives = StartingLives;
-		nav.speed *= map.AntSpeedMult;
+		Nav.speed *= map.AntSpeedMult;
 		Nav.SetDestination(map.finish.position);
 		map.Ants.Add(this);
 		if (progPoint == null)

@@ -167,6 +167,12 @@ public class CombatTests
         Play.Do("wait 0.0166667");
         // The life multiplier is 2 at wave 60, so the AntOne left behind has 2 lives.
         Assert.Equal(2, Play.Find<AntOne>().Lives);
+
+        // An ant made by Instantiate alone, with no warp first, still finds its agent and joins the map.
+        AntOne fresh = GameObject.Instantiate(Resources.Load<GameObject>("AntOne")).GetComponent<AntOne>();
+        fresh.map = map;
+        Play.Do("wait 0.0166667");
+        Assert.Contains(fresh, map.Ants);
     }
 
     [Fact]

@@ -59,9 +59,9 @@ public class PineappleWarrior : MonoBehaviour
                     }
                     else
                     {
-                        // Demon ants take about 3000 damage per second, scaled by frame time,
-                        // while the warrior is in range and not mid-strike.
-                        a.hit(new Ant.Mark((int)(3000 * Time.deltaTime)));
+                        // Demon ants take about 3000 damage per second while the warrior is in
+                        // range: no hit lands mid-strike, so each hit deals one 0.2 s strike's worth.
+                        a.hit(new Ant.Mark((int)(3000 * 0.2f)));
                     }
                 }
 
